@@ -8,6 +8,7 @@ public class AlertButton : MonoBehaviour
     {
         // Disabled at start: this component has no per-frame work.
         enabled = false;
+        InvokeRepeating("CheckAlertButton", 1.0f, 1.0f);
     }
 
     /// <summary>

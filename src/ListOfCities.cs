@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SimpleJSON;
 using UnityEngine;
 
 public class ListOfCities
@@ -76,7 +75,7 @@ public class ListOfCities
     {
         CityInfo ci;
 
-        for (LocomotiveScript.ColorOfTrain cl = LocomotiveScript.ColorOfTrain.Blue; cl <= LocomotiveScript.ColorOfTrain.LightBlue; ++cl)
+        for (LocomotiveScript.ColorOfTrain cl = LocomotiveScript.ColorOfTrain.Red; cl <= LocomotiveScript.ColorOfTrain.LightBlue; ++cl)
         {
             if (!listCities.TryGetValue(cl, out ci))
             {

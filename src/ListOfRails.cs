@@ -24,6 +24,10 @@ public class ListOfRails
 	/// Keeps planned pieces in insertion order, which GetFirstProjectRail relies on.
 	/// </summary>
 	private List<RailProject> railsProjectAll;
+	/// <summary>
+	/// Keys of the bonus pieces, in the same key scheme.
+	/// </summary>
+	private HashSet<int> railsBonus;
 
 	private static ListOfRails instance = null;
 
@@ -34,6 +38,7 @@ public class ListOfRails
 		railsProjectQuarter   = new SortedDictionary <int, RailProject> ();
 		railsProjectStraight  = new SortedDictionary <int, RailProject> ();
 		railsProjectAll		  = new List<RailProject> ();
+		railsBonus			  = new HashSet<int> ();
 	}
 
 	/// <summary>
@@ -69,6 +74,18 @@ public class ListOfRails
 		{
 			railDragNotification.OnRailStartBuild (ceilx, ceilz, rotation, isQuarter);
 		}
+	}
+
+	public void ClearRailBonus()
+	{
+		railsBonus.Clear ();
+	}
+	/// <summary>
+	/// Returns false when a bonus piece already holds this key.
+	/// </summary>
+	public bool AddRailBonusRail(int ceilx, int ceilz, int rotation)
+	{
+		return railsBonus.Add (rotation * 1000 + ceilx * 10 + ceilz);
 	}
 
 	public static ListOfRails GetInstance()

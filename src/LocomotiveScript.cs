@@ -25,6 +25,10 @@ public class LocomotiveScript : MonoBehaviour, ICrashCarriage
         Blue = 4,
         Brown = 5,
         Gray = 6,
+        Purple = 2,
+        Pink = 3,
+        peach = 6,
+        LightBlue = 6,
         repair = 50,
         unknown = 100
     };

@@ -258,7 +258,7 @@ public class startup : MonoBehaviour {
         return true;
     }
     
-    public IRailForMovement AppendRail(int ceilx, int ceilz, int rotation, bool isQuarter) {
+    public IRailForMovement AppendRail(int ceilx, int ceilz, int rotation, bool isQuarter, bool bOptimize = true) {
         IRailForBuild prevRail1 = null;
         IRailForBuild prevRail2 = null;
         int iOurSwitch1 = 0;
@@ -275,7 +275,8 @@ public class startup : MonoBehaviour {
 
         ListOfRails.GetInstance().AppendRail(newRail, ceilx, ceilz, rotation, isQuarter, ref prevRail1, ref iOurSwitch1, ref prevRail2, ref iOurSwitch2);
         
-        ((Rail)newRail).Optimize();
+        if (bOptimize)
+            ((Rail)newRail).Optimize();
         
         return (IRailForMovement)newRail;
     }
