@@ -27,7 +27,7 @@ namespace Lean.Localization
                 foreach (var line in asset.text.Split('\n'))
                 {
                     int i = line.IndexOf('=');
-                    if (i > 0) phrases[line.Substring(0, i).Trim()] = line.Substring(i + 1).Trim().Replace("\\n", "\n");
+                    if (i > 0) phrases[line.Substring(0, i).Trim()] = line.Substring(i + 1).TrimEnd('\r').TrimStart(' ').Replace("\\n", "\n");
                 }
             return phrases;
         }

@@ -25,10 +25,24 @@ namespace StandIn
         static HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
         static string pendingScene;
         public static event Action OnFrameEnd;
+        /// <summary>Exceptions thrown by scripts during the frame: logged, as Unity does, and kept.</summary>
+        public static readonly List<Exception> Errors = new List<Exception>();
+
+        static readonly HashSet<string> logged = new HashSet<string>();
+        static void Safe(Action a)
+        {
+            try { a(); }
+            catch (Exception e)
+            {
+                Errors.Add(e);
+                if (logged.Add(e.ToString())) Debug.LogError(e);
+            }
+        }
+        static void SafeSend(MonoBehaviour b, string name, params object[] args) => Safe(() => Messages.Send(b, name, args));
 
         class Invocation { public MonoBehaviour target; public string method; public float due, repeat; }
 
-        internal static IEnumerable<GameObject> SceneObjects() => objects.Where(o => !o.destroyed && !o.asset).ToList();
+        public static IEnumerable<GameObject> SceneObjects() => objects.Where(o => !o.destroyed && !o.asset).ToList();
 
         internal static void Register(GameObject go) => objects.Add(go);
 
@@ -64,8 +78,8 @@ namespace StandIn
         internal static void Wake(MonoBehaviour b)
         {
             if (b.destroyed || b.gameObject.asset || !b.gameObject.activeInHierarchy) return;
-            if (!b.awoken) { b.awoken = true; Messages.Send(b, "Awake"); }
-            if (b.enabled) Messages.Send(b, "OnEnable");
+            if (!b.awoken) { b.awoken = true; SafeSend(b, "Awake"); }
+            if (b.enabled) SafeSend(b, "OnEnable");
         }
 
         internal static void OnActivated(GameObject go)
@@ -79,8 +93,8 @@ namespace StandIn
         {
             if (b is MonoBehaviour m && deferred == null && !m.gameObject.asset)
             {
-                if (!m.awoken) { m.awoken = true; Messages.Send(m, "Awake"); }
-                Messages.Send(m, "OnEnable");
+                if (!m.awoken) { m.awoken = true; SafeSend(m, "Awake"); }
+                SafeSend(m, "OnEnable");
             }
         }
 
@@ -101,15 +115,15 @@ namespace StandIn
             Time.Advance(Step);
             Input.BeginFrame();
             RunStarts();
-            PointerEvents();
+            Safe(PointerEvents);
             RunStarts();
             RunInvokes();
-            DG.Tweening.DOTween.Advance(Time.deltaTime, Time.unscaledDeltaTime);
-            foreach (var b in behaviours.ToList()) if (b.enabled && b.started && Live(b)) Messages.Send(b, "Update");
-            foreach (var b in behaviours.ToList()) if (b.enabled && b.started && Live(b)) Messages.Send(b, "LateUpdate");
+            Safe(() => DG.Tweening.DOTween.Advance(Time.deltaTime, Time.unscaledDeltaTime));
+            foreach (var b in behaviours.ToList()) if (b.enabled && b.started && Live(b)) SafeSend(b, "Update");
+            foreach (var b in behaviours.ToList()) if (b.enabled && b.started && Live(b)) SafeSend(b, "LateUpdate");
             Triggers();
             GUI.labels.Clear();
-            foreach (var b in behaviours.ToList()) if (b.enabled && b.started && Live(b)) Messages.Send(b, "OnGUI");
+            foreach (var b in behaviours.ToList()) if (b.enabled && b.started && Live(b)) SafeSend(b, "OnGUI");
             EndOfFrame();
             OnFrameEnd?.Invoke();
         }
@@ -127,7 +141,7 @@ namespace StandIn
             {
                 var todo = behaviours.Where(b => !b.started && b.enabled && b.awoken && Live(b)).ToList();
                 if (todo.Count == 0) return;
-                foreach (var b in todo) { if (b.started || !Live(b)) continue; b.started = true; Messages.Send(b, "Start"); }
+                foreach (var b in todo) { if (b.started || !Live(b)) continue; b.started = true; SafeSend(b, "Start"); }
             }
         }
 
@@ -139,7 +153,7 @@ namespace StandIn
                 if (due == null) return;
                 if (due.target.destroyed) { invokes.Remove(due); continue; }
                 if (due.repeat > 0) due.due += due.repeat; else invokes.Remove(due);
-                Messages.Send(due.target, due.method);
+                SafeSend(due.target, due.method);
             }
         }
 
@@ -164,8 +178,8 @@ namespace StandIn
                     if (now.Contains(key) || !bounds[a].Intersects(bounds[b])) continue;
                     now.Add(key);
                     if (contacts.Contains(key)) continue;
-                    foreach (var m in a.gameObject.components.OfType<MonoBehaviour>().ToList()) Messages.Send(m, "OnTriggerEnter", b);
-                    foreach (var m in b.gameObject.components.OfType<MonoBehaviour>().ToList()) Messages.Send(m, "OnTriggerEnter", a);
+                    foreach (var m in a.gameObject.components.OfType<MonoBehaviour>().ToList()) SafeSend(m, "OnTriggerEnter", b);
+                    foreach (var m in b.gameObject.components.OfType<MonoBehaviour>().ToList()) SafeSend(m, "OnTriggerEnter", a);
                 }
             contacts = now;
         }
@@ -191,7 +205,7 @@ namespace StandIn
                 invokes.Clear();
                 contacts.Clear();
                 DG.Tweening.DOTween.KillAll();
-                SceneManager.Build(scene);
+                Safe(() => SceneManager.Build(scene));
             }
         }
 
@@ -212,7 +226,7 @@ namespace StandIn
         static void DestroyComponent(Component c)
         {
             if (c.destroyed) return;
-            if (c is MonoBehaviour m && m.awoken && !m.gameObject.asset) Messages.Send(m, "OnDestroy");
+            if (c is MonoBehaviour m && m.awoken && !m.gameObject.asset) SafeSend(m, "OnDestroy");
             c.destroyed = true;
             invokes.RemoveAll(i => i.target == (object)c);
         }
@@ -220,7 +234,7 @@ namespace StandIn
         /// <summary>Sends a message to every live script in the scene (pause, quit).</summary>
         public static void SendAll(string message, params object[] args)
         {
-            foreach (var b in behaviours.ToList()) if (Live(b)) Messages.Send(b, message, args);
+            foreach (var b in behaviours.ToList()) if (Live(b)) SafeSend(b, message, args);
         }
 
         internal static void LoadScene(string name) => pendingScene = name;
@@ -230,7 +244,7 @@ namespace StandIn
         {
             foreach (var go in objects.ToList()) go.destroyed = true;
             objects.Clear(); behaviours.Clear(); pendingDestroy.Clear(); invokes.Clear(); contacts.Clear();
-            pendingScene = null; QuitRequested = false;
+            pendingScene = null; QuitRequested = false; Errors.Clear();
             DG.Tweening.DOTween.KillAll();
             Time.Reset();
         }

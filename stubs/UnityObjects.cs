@@ -176,6 +176,13 @@ namespace UnityEngine
             if (worldPositionStays) { position = pos; rotation = rot; }
         }
 
+        public void SetAsLastSibling()
+        {
+            if (parentT == null) return;
+            parentT.children.Remove(this);
+            parentT.children.Add(this);
+        }
+
         public Vector3 lossyScale => parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale);
         public Vector3 position
         {
