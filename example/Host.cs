@@ -28,13 +28,16 @@ public static class Host
         PlayerPrefs.DeleteAll();
     }
 
-    /// <summary>Builds the game's first scene, SceneQuest.</summary>
-    public static void Start()
+    /// <summary>Forgets the running game (between tests).</summary>
+    public static void Reset() => started = false;
+
+    /// <summary>Builds the game's first scene, SceneQuest (the tests may start in another).</summary>
+    public static void Start(string scene = "SceneQuest")
     {
         if (started) return;
         started = true;
         Scenes.Register();
-        SceneManager.Start("SceneQuest");
+        SceneManager.Start(scene);
     }
 
     static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);

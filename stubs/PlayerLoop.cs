@@ -242,8 +242,10 @@ namespace StandIn
         /// <summary>Clears every object and schedule (between tests).</summary>
         public static void Reset()
         {
-            foreach (var go in objects.ToList()) go.destroyed = true;
-            objects.Clear(); behaviours.Clear(); pendingDestroy.Clear(); invokes.Clear(); contacts.Clear();
+            foreach (var go in objects.Where(o => !o.asset)) go.destroyed = true;
+            objects.RemoveAll(o => !o.asset);
+            behaviours.RemoveAll(b => !b.gameObject.asset);
+            pendingDestroy.Clear(); invokes.Clear(); contacts.Clear();
             pendingScene = null; QuitRequested = false; Errors.Clear();
             DG.Tweening.DOTween.KillAll();
             Time.Reset();
