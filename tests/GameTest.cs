@@ -97,6 +97,17 @@ public abstract class GameTest
         St.GetComponent<Level2>().CancelInvoke("ClickNext");
     }
 
+    /// <summary>On level 2's map, sets the switch at (5,6) so that the short route joins the two
+    /// cities, as a player's click on it does.</summary>
+    protected static void OpenShortRoute() =>
+        RailAt(7, 6, 315, true).colliderEndSwitch.GetComponent<ISwitch>().ClickSwitch();
+
+    protected static void RunUntil(System.Func<bool> done, float seconds)
+    {
+        for (int i = 0; i < seconds * 30 && !done(); i++) PlayerLoop.Frame();
+        Assert.True(done());
+    }
+
     protected static LocomotiveScript SendTrain(LocomotiveScript.ColorOfTrain city, LocomotiveScript.ColorOfTrain color, int carriages = 1)
     {
         Assert.True(St.AppendTrain(city, color, carriages, 0));
