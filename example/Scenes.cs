@@ -211,16 +211,18 @@ public static class Scenes
         rail.breakBeg = Obj("breakBeg", go.transform);
         rail.breakEnd = Obj("breakEnd", go.transform);
         rail.railCatcher = Obj("railCatcher", go.transform, null, false, typeof(BoxCollider));
-        rail.railCatcher.transform.localPosition = middle;
-        rail.railCatcher.GetComponent<BoxCollider>().size = new Vector3(4, 1, 4);
+        // The catcher stands above the piece, so a click there meets it before the switches.
+        rail.railCatcher.transform.localPosition = middle + new Vector3(0, 3, 0);
+        rail.railCatcher.GetComponent<BoxCollider>().size = new Vector3(6, 4, 6);
         Mesh("Substrate", Obj("loftMain", go.transform).transform);
 
         var sv = Obj("Svetofor", null, "Svetofor", true, typeof(BoxCollider), typeof(Svetofor));
         sv.GetComponent<BoxCollider>().center = new Vector3(0, 2, 0);
         sv.GetComponent<BoxCollider>().size = new Vector3(2, 4, 2);
         var lite = Obj("traffLite", sv.transform);
-        Mesh("green", lite.transform);
-        Mesh("red", lite.transform).gameObject.SetActive(false);
+        sv.GetComponent<Svetofor>().green = Mesh("green", lite.transform).transform;
+        sv.GetComponent<Svetofor>().red = Mesh("red", lite.transform).transform;
+        sv.GetComponent<Svetofor>().red.gameObject.SetActive(false);
         rail.prefabSvetofor = Prefab(sv).GetComponent<Svetofor>();
         return go;
     }
