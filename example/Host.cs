@@ -24,7 +24,7 @@ public static class Host
             File.Delete(Path.Combine(Application.persistentDataPath, f));
         GameMoney.GetInstance().InitDefault();
         GameMoney.GetInstance().level = level;
-        GameMoney.SaveFile();
+        GameMoney.GetInstance().SaveMoneyOnBegLevelAndSaveFile();
         PlayerPrefs.DeleteAll();
     }
 

@@ -82,3 +82,36 @@ public class TrainTests : GameTest
         NoErrors();
     }
 }
+
+public class RepairTests : GameTest
+{
+    [Fact]
+    public void Repair()
+    {
+        StartLevel2Map();
+        OpenShortRoute();
+        SendTrain(Color.Yellow, Color.Red, 1);
+        SendTrain(Color.Red, Color.Yellow, 1);
+        RunUntil(() => All<CrashInfo>().Length > 0, 40);
+        var site = All<CrashInfo>()[0];
+        var held = site.blocked_rails.ToList();
+        Run(3);
+        int money = Money.GetMoney();
+        Do("click ButtonRepair");
+        Assert.True(Active("PanelRepair"));
+        Do("click Button1");
+        Assert.False(Active("PanelRepair"));
+        var repair = All<LocomotiveScript>().Single(l => l.m_curColor == Color.repair);
+        // While the repair train is in the red city, its button is off.
+        Do("click ButtonRepair", "wait 0.1");
+        Assert.False(GameObject.Find("Button1").GetComponent<UnityEngine.UI.Button>().interactable);
+        Assert.True(GameObject.Find("Button2").GetComponent<UnityEngine.UI.Button>().interactable);
+        Do("click ButtonCloseRepair");
+        RunUntil(() => site == null, 40);
+        Assert.Equal(money - 1, Money.GetMoney());
+        // It leaves through a city, and the rails are free again.
+        RunUntil(() => repair == null, 60);
+        Assert.All(held, r => Assert.Equal(0, r.m_iCountBlockedTrains));
+        NoErrors();
+    }
+}
