@@ -15,6 +15,17 @@ using UnityEngine.UI;
 public static class Host
 {
     static bool started;
+    // Components attached as in the editor: to the named object now and whenever a scene has it.
+    static readonly List<(string name, Type type)> attachments = new List<(string, Type)>();
+
+    static void Attach()
+    {
+        foreach (var (name, type) in attachments)
+        {
+            var go = GameObject.Find(name);
+            if (go != null && go.GetComponent(type) == null) go.AddComponent(type);
+        }
+    }
     public static TextWriter Out = Console.Out;
 
     /// <summary>A fresh save at this level (before the first scene).</summary>
@@ -29,7 +40,11 @@ public static class Host
     }
 
     /// <summary>Forgets the running game (between tests).</summary>
-    public static void Reset() => started = false;
+    public static void Reset()
+    {
+        started = false;
+        attachments.Clear();
+    }
 
     /// <summary>Builds the game's first scene, SceneQuest (the tests may start in another).</summary>
     public static void Start(string scene = "SceneQuest")
@@ -37,6 +52,7 @@ public static class Host
         if (started) return;
         started = true;
         Scenes.Register();
+        Scenes.AfterBuild = Attach;
         SceneManager.Start(scene);
     }
 
@@ -64,9 +80,9 @@ public static class Host
             case "pause": Start(); PlayerLoop.SendAll("OnApplicationPause", true); break;
             case "resume": Start(); PlayerLoop.SendAll("OnApplicationPause", false); break;
             case "add":
-                Start();
                 var type = typeof(startup).Assembly.GetType(a[2]) ?? throw new ArgumentException("no game type " + a[2]);
-                GameObject.Find(a[1]).AddComponent(type);
+                attachments.Add((a[1], type));
+                if (started) Attach();
                 break;
             case "quit": Start(); Application.Quit(); PlayerLoop.Frame(); return false;
             case "state": Start(); Out.Write(State()); break;

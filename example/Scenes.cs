@@ -11,6 +11,8 @@ using UnityEngine.UI;
 public static class Scenes
 {
     static bool prefabsBuilt;
+    /// <summary>Called after each scene is built (the host attaches the editor's extra components).</summary>
+    public static Action AfterBuild;
     static GameObject railQuarter, railStraight, railProject, crash, explosion, repair, detailView;
     static GameObject[] locomotives, carriages, houses;
     static Material[] stationColors;
@@ -19,8 +21,8 @@ public static class Scenes
     /// <summary>Registers the scene builders and the Resources prefabs (once).</summary>
     public static void Register()
     {
-        SceneManager.RegisterBuilder("SceneQuest", BuildQuest);
-        SceneManager.RegisterBuilder("scene2", BuildGame);
+        SceneManager.RegisterBuilder("SceneQuest", () => { BuildQuest(); AfterBuild?.Invoke(); });
+        SceneManager.RegisterBuilder("scene2", () => { BuildGame(); AfterBuild?.Invoke(); });
         if (prefabsBuilt) return;
         prefabsBuilt = true;
         PlayerLoop.BuildScene(BuildPrefabs);
@@ -331,16 +333,16 @@ public static class Scenes
     static void BuildGame()
     {
         float w = Screen.width, h = Screen.height;
+        var canvasGo = Canvas(out var crt);
+        var canvas = canvasGo.transform;
+        var fader = Fader(canvas);
+        // startup starts before the camera's script, which reads the bonuses it grants.
+        var st = Add<startup>(canvasGo);
         var camGo = Obj("Main Camera", null, "MainCamera", true, typeof(Camera), typeof(MainCameraScript), typeof(GamePause));
         var mcs = camGo.GetComponent<MainCameraScript>();
         Obj("Light", null, null, true, typeof(Light));
         Obj("FPS", null, null, true, typeof(FPSDisplay));
         Sounds();
-
-        var canvasGo = Canvas(out var crt);
-        var canvas = canvasGo.transform;
-        var fader = Fader(canvas);
-        var st = Add<startup>(canvasGo);
         st.prefabRailQuarter = railQuarter;
         st.prefabRailStraight = railStraight;
         st.prefabLocomotives = locomotives;
