@@ -137,6 +137,23 @@ public static class Host
         PlayerLoop.Frame();
     }
 
+    /// <summary>A screen point where a click meets this collider first, as a player taps the
+    /// part of it in sight; its centre when none is.</summary>
+    public static Vector2 VisiblePoint(Collider c)
+    {
+        var cam = Camera.main;
+        Vector3 centre = c.bounds.center, ext = c.bounds.extents;
+        float step = Math.Min(ext.x, Math.Min(ext.y, ext.z)) / 2;
+        for (int ring = 0; ring <= 2; ring++)
+            for (int i = -ring; i <= ring; i++)
+                for (int j = -ring; j <= ring; j++)
+                {
+                    Vector2 p = cam.WorldToScreenPoint(centre + cam.transform.right * i * step + cam.transform.up * j * step);
+                    if (Physics.Raycast(cam.ScreenPointToRay(p), out var hit) && hit.collider == c) return p;
+                }
+        return cam.WorldToScreenPoint(centre);
+    }
+
     static string V(Vector3 v) => string.Format(CultureInfo.InvariantCulture, "{0:0},{1:0}", v.x, v.y);
     static Vector3 Screen3(Vector3 w) => Camera.main.WorldToScreenPoint(w);
     static string Key(Rail r) => r == null ? "-" : $"{r.mceilx},{r.mceilz},{r.rotateAngle}{(r.b_isQuarter ? "Q" : "S")}";
@@ -165,17 +182,17 @@ public static class Host
                 if (r == null || !t.gameObject.activeSelf) continue;
                 sb.Append($"rail {Key(r)} beg {Key((Rail)r.beg)} end {Key((Rail)r.end)}");
                 if (r.beg2 != null || r.end2 != null) sb.Append($" fork beg {Key((Rail)r.beg1)}/{Key((Rail)r.beg2)} end {Key((Rail)r.end1)}/{Key((Rail)r.end2)}");
-                if (r.rendererBegSwitch.enabled || r.colliderBegSwitch.enabled) sb.Append($" switchBeg {(r.rendererBegSwitch.enabled ? "on" : "off")} at {V(Screen3(r.colliderBegSwitch.transform.position))}");
-                if (r.rendererEndSwitch.enabled || r.colliderEndSwitch.enabled) sb.Append($" switchEnd {(r.rendererEndSwitch.enabled ? "on" : "off")} at {V(Screen3(r.colliderEndSwitch.transform.position))}");
-                if (r.begSvetofor != null) sb.Append($" signalBeg {(r.begSvetofor.isGreen ? "green" : "red")} at {V(Screen3(r.begSvetofor.transform.position + Vector3.up * 2))}");
-                if (r.endSvetofor != null) sb.Append($" signalEnd {(r.endSvetofor.isGreen ? "green" : "red")} at {V(Screen3(r.endSvetofor.transform.position + Vector3.up * 2))}");
-                if (r.railCatcher.activeSelf) sb.Append($" catcher at {V(Screen3(r.railCatcher.transform.position))}");
+                if (r.rendererBegSwitch.enabled || r.colliderBegSwitch.enabled) sb.Append($" switchBeg {(r.rendererBegSwitch.enabled ? "on" : "off")} at {V(VisiblePoint(r.colliderBegSwitch))}");
+                if (r.rendererEndSwitch.enabled || r.colliderEndSwitch.enabled) sb.Append($" switchEnd {(r.rendererEndSwitch.enabled ? "on" : "off")} at {V(VisiblePoint(r.colliderEndSwitch))}");
+                if (r.begSvetofor != null) sb.Append($" signalBeg {(r.begSvetofor.isGreen ? "green" : "red")} at {V(VisiblePoint(r.begSvetofor.GetComponent<Collider>()))}");
+                if (r.endSvetofor != null) sb.Append($" signalEnd {(r.endSvetofor.isGreen ? "green" : "red")} at {V(VisiblePoint(r.endSvetofor.GetComponent<Collider>()))}");
+                if (r.railCatcher.activeSelf) sb.Append($" catcher at {V(VisiblePoint(r.railCatcher.GetComponent<Collider>()))}");
                 if (r.breakBeg.activeSelf || r.breakEnd.activeSelf) sb.Append($" buffers {(r.breakBeg.activeSelf ? "beg" : "")}{(r.breakEnd.activeSelf ? "end" : "")}");
                 if (r.m_iCountBlockedTrains > 0) sb.Append($" held {r.m_iCountBlockedTrains}");
                 sb.AppendLine();
             }
         foreach (var p in All().Select(g => g.GetComponent<RailProject>()).Where(p => p != null))
-            sb.AppendLine($"project {p.mceilx},{p.mceilz},{p.m_rotation}{(p.b_isQuarter ? "Q" : "S")} cancel at {V(Screen3(p.transform.Find("cancelButton").position))}");
+            sb.AppendLine($"project {p.mceilx},{p.mceilz},{p.m_rotation}{(p.b_isQuarter ? "Q" : "S")} cancel at {V(VisiblePoint(p.transform.Find("cancelButton").GetComponent<Collider>()))}");
         foreach (var l in All().Select(g => g.GetComponent<LocomotiveScript>()).Where(l => l != null))
             sb.AppendLine($"train {l.m_curColor} rail {Key(l.GetCurRail())} pos {l.position_on_rail:0.0} speed {l.fCurSpeed:0.0} carriages {l.listCarriages.Count}{(l.bCrash ? " crashed" : "")}");
         foreach (var c in All().Select(g => g.GetComponent<CrashInfo>()).Where(c => c != null))

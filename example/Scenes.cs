@@ -120,7 +120,9 @@ public static class Scenes
             Prefab(p, "questImages/prefabDialog" + side);
             Prefab(UI("prefabDialogDotween" + side, null, 0, 200, 300, 500, true, typeof(Image)), "questImages/prefabDialogDotween" + side);
         }
-        Prefab(UI("prefabDialogTutorial", null, 600, 0, 200, 300, true, typeof(Image)), "questImages/prefabDialogTutorial");
+        var tutorialPortrait = UI("prefabDialogTutorial", null, 600, 0, 200, 300, true, typeof(Image));
+        tutorialPortrait.GetComponent<Image>().raycastTarget = false;
+        Prefab(tutorialPortrait, "questImages/prefabDialogTutorial");
         Prefab(Obj("prefabTrash"), "questImages/prefabTrash");
         Prefab(UI("Level3NewsImgPrefab", null, 0, 0, 800, 600, true, typeof(Image)), "questImages/Level3NewsImgPrefab");
 
@@ -161,7 +163,7 @@ public static class Scenes
             var c = Obj("Carriage" + (i + 1), null, "Carriage", true, typeof(CarriageScript), typeof(BoxCollider));
             c.GetComponent<CarriageScript>().iPrefabNum = i;
             c.GetComponent<CarriageScript>().length_of_end_point = 4;
-            c.GetComponent<BoxCollider>().size = new Vector3(3, 3, 7);
+            c.GetComponent<BoxCollider>().size = new Vector3(4, 3, 8);
             Mesh("Col1", Obj("Carriage", c.transform).transform);
             carriages[i] = Prefab(c);
         }
@@ -194,8 +196,9 @@ public static class Scenes
         rail.radius = 20;
         // Local end points: a quarter runs from (0,0,-20) to (-20,0,0), a straight from the
         // centre to (0,0,-20); the switches sit 5 along the piece from each end.
-        Vector3 begSwitch = quarter ? new Vector3(-4.94f, 0, -19.38f) : new Vector3(0, 0, -5);
-        Vector3 endSwitch = quarter ? new Vector3(-19.38f, 0, -4.94f) : new Vector3(0, 0, -15);
+        // The switches stand above the trains' roofs, so a train never hides them from a click.
+        Vector3 begSwitch = quarter ? new Vector3(-4.94f, 5, -19.38f) : new Vector3(0, 5, -5);
+        Vector3 endSwitch = quarter ? new Vector3(-19.38f, 5, -4.94f) : new Vector3(0, 5, -15);
         Vector3 middle = quarter ? new Vector3(-14.14f, 0, -14.14f) : new Vector3(0, 0, -10);
         var beg = Obj("loftBeg", go.transform, "Switch", true, typeof(MeshRenderer), typeof(SphereCollider), typeof(SwitchBeg));
         var end = Obj("loftEnd", go.transform, "Switch", true, typeof(MeshRenderer), typeof(SphereCollider), typeof(SwitchEnd));
@@ -213,14 +216,14 @@ public static class Scenes
         rail.breakBeg = Obj("breakBeg", go.transform);
         rail.breakEnd = Obj("breakEnd", go.transform);
         rail.railCatcher = Obj("railCatcher", go.transform, null, false, typeof(BoxCollider));
-        // The catcher stands above the piece, so a click there meets it before the switches.
-        rail.railCatcher.transform.localPosition = middle + new Vector3(0, 3, 0);
+        // The catcher stands above the piece and its switches, so a click there meets it first.
+        rail.railCatcher.transform.localPosition = middle + new Vector3(0, 8, 0);
         rail.railCatcher.GetComponent<BoxCollider>().size = new Vector3(6, 4, 6);
         Mesh("Substrate", Obj("loftMain", go.transform).transform);
 
         var sv = Obj("Svetofor", null, "Svetofor", true, typeof(BoxCollider), typeof(Svetofor));
-        sv.GetComponent<BoxCollider>().center = new Vector3(0, 2, 0);
-        sv.GetComponent<BoxCollider>().size = new Vector3(2, 4, 2);
+        sv.GetComponent<BoxCollider>().center = new Vector3(0, 4, 0);
+        sv.GetComponent<BoxCollider>().size = new Vector3(2, 8, 2);
         var lite = Obj("traffLite", sv.transform);
         sv.GetComponent<Svetofor>().green = Mesh("green", lite.transform).transform;
         sv.GetComponent<Svetofor>().red = Mesh("red", lite.transform).transform;
@@ -237,7 +240,7 @@ public static class Scenes
         loco.fMaxSpeed = speed;
         loco.fForce = 6;
         loco.length_of_end_point = 4;
-        go.GetComponent<BoxCollider>().size = new Vector3(3, 3, 7);
+        go.GetComponent<BoxCollider>().size = new Vector3(4, 3, 8);
         Mesh("Col1", Obj("Loco", go.transform).transform);
         Obj("Particle System", go.transform, null, true, typeof(ParticleSystem), typeof(SmokeFromLoco)).GetComponent<ParticleSystem>().loop = true;
         return go;

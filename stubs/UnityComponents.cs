@@ -63,6 +63,7 @@ namespace UnityEngine
             }
         }
         public Vector3 ClosestPointOnBounds(Vector3 p) => bounds.ClosestPoint(p);
+        internal virtual bool IntersectRay(Ray r, out float distance) => bounds.IntersectRay(r, out distance);
     }
 
     public class BoxCollider : Collider
@@ -77,6 +78,17 @@ namespace UnityEngine
         public Vector3 center;
         public float radius = 0.5f;
         protected override Bounds LocalBox() => new Bounds(center, Vector3.one * radius * 2);
+
+        /// <summary>The ray against the sphere itself.</summary>
+        internal override bool IntersectRay(Ray r, out float distance)
+        {
+            Vector3 s = transform.lossyScale;
+            float rad = radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
+            Vector3 oc = r.origin - transform.TransformPoint(center);
+            float b = Vector3.Dot(oc, r.direction), c = Vector3.Dot(oc, oc) - rad * rad, disc = b * b - c;
+            distance = disc < 0 ? 0 : Math.Max(0, -b - Mathf.Sqrt(disc));
+            return disc >= 0 && -b + Mathf.Sqrt(disc) >= 0;
+        }
     }
 
     public struct RaycastHit
@@ -98,7 +110,7 @@ namespace UnityEngine
             hit = default;
             float best = maxDistance;
             foreach (var c in Colliders())
-                if (c.bounds.IntersectRay(ray, out float d) && d <= best)
+                if (c.IntersectRay(ray, out float d) && d <= best)
                 {
                     best = d;
                     hit = new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) };

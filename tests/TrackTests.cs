@@ -54,7 +54,7 @@ public class TrackTests : GameTest
         // A project's cancel button removes it and frees its cell.
         Do("drag ButtonQuarter225 4 5");
         var cancel = All<RailProject>().Single().transform.Find("cancelButton");
-        Tap(ScreenOf(cancel));
+        Tap(Host.VisiblePoint(cancel.GetComponent<Collider>()));
         Do("wait 1.1");
         Assert.Empty(All<RailProject>());
         Assert.Null(RailAt(4, 5, 225, true));
@@ -69,21 +69,21 @@ public class TrackTests : GameTest
         var fork = RailAt(5, 6, 315, false);
         var shortRoute = RailAt(7, 6, 315, true);
         Assert.NotSame(shortRoute, (Rail)fork.end);
-        Tap(ScreenOf(shortRoute.colliderEndSwitch));
+        Tap(Host.VisiblePoint(shortRoute.colliderEndSwitch));
         Assert.Same(shortRoute, (Rail)fork.end);
         Assert.Equal(2, shortRoute.colliderEndSwitch.GetComponent<ISwitch>().isSwitched());
 
         // A train holding the joint keeps the switch where it is.
         SendTrain(Color.Red, Color.Yellow, 1);
         RunUntil(() => fork.mLockEnd, 20);
-        Tap(ScreenOf(shortRoute.colliderEndSwitch));
+        Tap(Host.VisiblePoint(shortRoute.colliderEndSwitch));
         Assert.Same(shortRoute, (Rail)fork.end);
 
         var signal = RailAt(8, 5, 225, true).begSvetofor;
-        Tap(ScreenOf(signal.transform.position + Vector3.up * 2));
+        Tap(Host.VisiblePoint(signal.GetComponent<Collider>()));
         Assert.False(signal.isGreen);
         Assert.False(signal.transform.Find("traffLite/green").gameObject.activeSelf);
-        Tap(ScreenOf(signal.transform.position + Vector3.up * 2));
+        Tap(Host.VisiblePoint(signal.GetComponent<Collider>()));
         Assert.True(signal.isGreen);
         NoErrors();
     }
@@ -111,7 +111,7 @@ public class TrackTests : GameTest
         var middle = RailAt(4, 7, 315, false);
         Assert.True(middle.railCatcher.activeSelf);
         Assert.False(ListOfCities.GetInstance().listCities[Color.Red].outputRail.railCatcher.activeSelf);
-        Tap(ScreenOf(middle.railCatcher.transform.position));
+        Tap(Host.VisiblePoint(middle.railCatcher.GetComponent<Collider>()));
         Assert.True(Active("RailDestroyer/DialogDestroy"));
         Do("click OK");
         Assert.True(middle == null);
@@ -122,7 +122,7 @@ public class TrackTests : GameTest
 
         // A fork's branch removed: the other branch is the route, with no switch.
         var branch = RailAt(8, 7, 315, false);
-        Tap(ScreenOf(branch.railCatcher.transform.position));
+        Tap(Host.VisiblePoint(branch.railCatcher.GetComponent<Collider>()));
         Do("click OK");
         var yellowOut = ListOfCities.GetInstance().listCities[Color.Yellow].outputRail;
         Assert.Same(RailAt(7, 6, 225, true), (Rail)yellowOut.end);
