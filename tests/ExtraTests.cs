@@ -68,7 +68,6 @@ public class ExtraTests : GameTest
         Assert.Equal(Color.Red, rail.cl);
         Assert.True(rail.mLockBeg && rail.mLockEnd);
         Assert.False(ListOfRails.GetInstance().AddRailBonusRail(10, 1, 45));
-        UnityEngine.Debug.errors.Clear();
         NoErrors();
     }
 

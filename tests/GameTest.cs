@@ -59,6 +59,7 @@ public abstract class GameTest
         AnalyticsEvent.events.Clear();
         Application.openedURLs.Clear();
         AudioSource.lastPlayed = null;
+        UnityEngine.Debug.errors.Clear();
         Scenes.Register();
     }
 
