@@ -60,11 +60,14 @@ public class RailDestroyer : MonoBehaviour
 
     public void SetRailSelected(Rail rail)
     {
-        if (selectedRail != null)
-            selectedRail.SetRailSelected(selectedRailMaterial);
-        selectedRail = rail;
-        selectedRailMaterial = rail.transform.Find("loftMain/Substrate").GetComponent<Renderer>().material;
-        rail.SetRailSelected(materialSelected);
+        if (selectedRail != rail)
+        {
+            if (selectedRail != null)
+                selectedRail.SetRailSelected(selectedRailMaterial);
+            selectedRail = rail;
+            selectedRailMaterial = rail.transform.Find("loftMain/Substrate").GetComponent<Renderer>().material;
+            rail.SetRailSelected(materialSelected);
+        }
         dialogDestroy.transform.position = rail.transform.position;
         dialogDestroy.SetActive(true);
     }
