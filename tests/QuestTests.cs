@@ -83,8 +83,10 @@ public class QuestTests : GameTest
             }
             Assert.True(Active("ButtonStartLevel"), "level " + level);
             string name = level >= 12 ? "Default" : level.ToString();
-            for (int step = level == 7 ? 0 : 0; step <= lastStep[level]; step++)
+            for (int step = 0; step <= lastStep[level]; step++)
                 Assert.Contains($"Story line {step} of level {name}.", seen);
+            // Level 6's quest takes 40 for clearing the hangar; level 7's boiler costs 10.
+            Assert.Equal(level == 6 ? 260 : level == 7 ? 290 : 300, Money.GetMoney());
             NoErrors();
         }
     }
