@@ -13,7 +13,7 @@ namespace DG.Tweening
     public delegate void DOSetter<in T>(T value);
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, OutQuad, InOutQuad, OutCubic, InOutBack }
+    public enum Ease { Unset, OutQuad, OutCubic, InOutBack }
 
     public abstract class Tween
     {
@@ -54,9 +54,7 @@ namespace DG.Tweening
         {
             switch (e)
             {
-                case Ease.Linear: return t;
                 case Ease.OutCubic: return 1 - (1 - t) * (1 - t) * (1 - t);
-                case Ease.InOutQuad: return t < 0.5f ? 2 * t * t : 1 - (-2 * t + 2) * (-2 * t + 2) / 2;
                 case Ease.InOutBack:
                     const float c2 = 1.70158f * 1.525f;
                     return t < 0.5f ? (2 * t) * (2 * t) * ((c2 + 1) * 2 * t - c2) / 2
@@ -66,7 +64,6 @@ namespace DG.Tweening
         }
 
         public void Kill() => killed = true;
-        public void Play() => paused = false;
         public void Restart(bool includeDelay = true)
         {
             killed = false; complete = false; paused = false;
@@ -74,8 +71,6 @@ namespace DG.Tweening
             elapsed = 0;
             DOTween.Add(this);
         }
-        public bool IsActive() => !killed;
-        public bool IsComplete() => complete;
     }
 
     public class Tweener : Tween

@@ -104,8 +104,6 @@ namespace StandIn
             invokes.Add(new Invocation { target = b, method = method, due = Time.time + time, repeat = repeat });
         internal static void CancelInvokes(MonoBehaviour b, string method) =>
             invokes.RemoveAll(i => i.target == (object)b && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour b, string method) =>
-            invokes.Any(i => i.target == (object)b && i.method == method);
 
         static bool Live(MonoBehaviour b) => !b.destroyed && !b.gameObject.asset && b.gameObject.activeInHierarchy;
 

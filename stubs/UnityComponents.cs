@@ -158,7 +158,6 @@ namespace UnityEngine
         public int applied;
         public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[width * height]; }
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
-        public Color GetPixel(int x, int y) => pixels[y * width + x];
         /// <summary>Block of w x h colours, row by row from (x, y).</summary>
         public void SetPixels(int x, int y, int w, int h, Color[] colors)
         {
@@ -218,7 +217,6 @@ namespace UnityEngine
         public bool loop;
         [SerializeField] float startedAt = -1;
         public float rateOverTime;
-        public bool emissionEnabled = true;
 
         public struct MinMaxCurve
         {
@@ -229,9 +227,7 @@ namespace UnityEngine
         public struct EmissionModule
         {
             internal ParticleSystem ps;
-            public bool enabled { get => ps.emissionEnabled; set => ps.emissionEnabled = value; }
             public MinMaxCurve rateOverTime { get => new MinMaxCurve(ps.rateOverTime); set => ps.rateOverTime = value.constant; }
-            public float rateOverTimeMultiplier { get => ps.rateOverTime; set => ps.rateOverTime = value; }
         }
         public EmissionModule emission => new EmissionModule { ps = this };
         public bool IsAlive()
@@ -239,7 +235,6 @@ namespace UnityEngine
             if (startedAt < 0) startedAt = Time.time;
             return loop || Time.time - startedAt < duration;
         }
-        public void Play() => startedAt = Time.time;
     }
 
     public class Animator : Behaviour
@@ -256,7 +251,6 @@ namespace UnityEngine
         public AudioClip clip;
         public static AudioClip lastPlayed;
         public void PlayOneShot(AudioClip c) { lastPlayed = c; Debug.Log("sound " + c?.name); }
-        public void Play() => PlayOneShot(clip);
     }
 
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }

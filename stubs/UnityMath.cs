@@ -18,7 +18,6 @@ namespace UnityEngine
         public static float Ceil(float f) => (float)Math.Ceiling(f);
         public static int FloorToInt(float f) => (int)Math.Floor(f);
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
-        public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
         public static float Abs(float f) => Math.Abs(f);
         public static float Max(float a, float b) => a > b ? a : b;
         public static float Min(float a, float b) => a < b ? a : b;
@@ -26,9 +25,6 @@ namespace UnityEngine
         public static int Min(int a, int b) => a < b ? a : b;
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => Clamp(v, 0, 1);
-        public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
-        public static bool Approximately(float a, float b) => Math.Abs(a - b) < 1e-5f * Math.Max(1f, Math.Max(Math.Abs(a), Math.Abs(b)));
     }
 
     public static class Random
@@ -39,7 +35,6 @@ namespace UnityEngine
         public static int Range(int min, int max) => max <= min ? min : rnd.Next(min, max);
         /// <summary>Float range: both ends included.</summary>
         public static float Range(float min, float max) => min + (float)rnd.NextDouble() * (max - min);
-        public static float value => (float)rnd.NextDouble();
     }
 
     [Serializable]
@@ -49,7 +44,6 @@ namespace UnityEngine
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public void Set(float nx, float ny) { x = nx; y = ny; }
         public static Vector2 zero => new Vector2(0, 0);
-        public static Vector2 one => new Vector2(1, 1);
         public float magnitude => Mathf.Sqrt(x * x + y * y);
         public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
@@ -126,7 +120,6 @@ namespace UnityEngine
             float h = deg * Mathf.Deg2Rad / 2, s = Mathf.Sin(h);
             return new Quaternion(axis.x * s, axis.y * s, axis.z * s, Mathf.Cos(h));
         }
-        public static Quaternion AngleAxis(float deg, Vector3 axis) => Axis(axis.normalized, deg);
 
         /// <summary>Unity's order: z, then x, then y.</summary>
         public static Quaternion Euler(float ex, float ey, float ez) =>
@@ -237,16 +230,6 @@ namespace UnityEngine
         public static Matrix4x4 identity => new Matrix4x4 { m = Identity() };
         public static Matrix4x4 Scale(Vector3 s) { var r = identity; r[0, 0] = s.x; r[1, 1] = s.y; r[2, 2] = s.z; return r; }
         public static Matrix4x4 Translate(Vector3 t) { var r = identity; r[0, 3] = t.x; r[1, 3] = t.y; r[2, 3] = t.z; return r; }
-        public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
-        {
-            var r = identity;
-            Vector3 cx = q * new Vector3(s.x, 0, 0), cy = q * new Vector3(0, s.y, 0), cz = q * new Vector3(0, 0, s.z);
-            r[0, 0] = cx.x; r[1, 0] = cx.y; r[2, 0] = cx.z;
-            r[0, 1] = cy.x; r[1, 1] = cy.y; r[2, 1] = cy.z;
-            r[0, 2] = cz.x; r[1, 2] = cz.y; r[2, 2] = cz.z;
-            r[0, 3] = pos.x; r[1, 3] = pos.y; r[2, 3] = pos.z;
-            return r;
-        }
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
         {
             var r = identity;

@@ -150,7 +150,6 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate) => PlayerLoop.AddInvoke(this, methodName, time, repeatRate);
         public void CancelInvoke(string methodName) => PlayerLoop.CancelInvokes(this, methodName);
         public void CancelInvoke() => PlayerLoop.CancelInvokes(this, null);
-        public bool IsInvoking(string methodName) => PlayerLoop.IsInvoking(this, methodName);
     }
 
     public class Transform : Component, IEnumerable
@@ -164,7 +163,6 @@ namespace UnityEngine
         public Transform parent { get => parentT; set => SetParent(value, true); }
         public int childCount => children.Count;
         public Transform GetChild(int i) => children[i];
-        public Transform root => parentT == null ? this : parentT.root;
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {

@@ -18,7 +18,6 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static int frameCount { get; private set; }
         public static float timeScale = 1f;
         internal static void Advance(float step)
         {
@@ -26,9 +25,8 @@ namespace UnityEngine
             unscaledTime += step;
             deltaTime = step * timeScale;
             time += deltaTime;
-            frameCount++;
         }
-        internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = 0; frameCount = 0; timeScale = 1; }
+        internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = 0; timeScale = 1; }
     }
 
     public enum KeyCode { None = 0, Escape = 27, Space = 32, Return = 13 }
@@ -43,7 +41,7 @@ namespace UnityEngine
     public static class Input
     {
         static readonly bool[] buttons = new bool[3], prevButtons = new bool[3], frameButtons = new bool[3];
-        static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), prevKeys = new HashSet<KeyCode>(), frameKeys = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), frameKeys = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         public static Vector3 mousePosition;
         public static List<Touch> touches = new List<Touch>();
@@ -55,14 +53,13 @@ namespace UnityEngine
         internal static void BeginFrame()
         {
             for (int i = 0; i < 3; i++) { prevButtons[i] = frameButtons[i]; frameButtons[i] = buttons[i]; }
-            prevKeys.Clear(); prevKeys.UnionWith(frameKeys); frameKeys.Clear(); frameKeys.UnionWith(keys);
+            frameKeys.Clear(); frameKeys.UnionWith(keys);
         }
 
         public static bool GetMouseButton(int b) => frameButtons[b];
         public static bool GetMouseButtonDown(int b) => frameButtons[b] && !prevButtons[b];
         public static bool GetMouseButtonUp(int b) => !frameButtons[b] && prevButtons[b];
         public static bool GetKey(KeyCode k) => frameKeys.Contains(k);
-        public static bool GetKeyDown(KeyCode k) => frameKeys.Contains(k) && !prevKeys.Contains(k);
         public static float GetAxis(string name) => axes.TryGetValue(name, out var v) ? v : 0;
         public static int touchCount => touches.Count;
         public static Touch GetTouch(int i) => touches[i];
@@ -116,9 +113,7 @@ namespace UnityEngine
 
         public static int GetInt(string key, int def = 0) => Data().TryGetValue(key, out var v) && int.TryParse(v, out int i) ? i : def;
         public static void SetInt(string key, int v) { Data()[key] = v.ToString(); Write(); }
-        public static bool HasKey(string key) => Data().ContainsKey(key);
         public static void DeleteAll() { Data().Clear(); Write(); }
-        public static void Save() { Data(); Write(); }
     }
 
     public static class Debug
@@ -126,7 +121,6 @@ namespace UnityEngine
         public static readonly List<string> errors = new List<string>();
         public static TextWriter output = Console.Error;
         public static void Log(object m) => output.WriteLine(m);
-        public static void LogWarning(object m) => output.WriteLine("warning: " + m);
         public static void LogError(object m) { errors.Add(m?.ToString()); output.WriteLine("error: " + m); }
     }
 

@@ -54,7 +54,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction a) => listeners.Add(a);
-        public void RemoveListener(UnityAction a) => listeners.Remove(a);
         public void RemoveAllListeners() => listeners.Clear();
         public void Invoke()
         {
@@ -86,7 +85,6 @@ namespace UnityEngine.EventSystems
     public class PointerEventData : BaseEventData
     {
         public Vector2 position;
-        public GameObject pointerPress;
     }
 
     public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
@@ -149,7 +147,7 @@ namespace UnityEngine.EventSystems
             lastHit = pressed;
             if (g != null)
             {
-                var data = new PointerEventData { position = p, pointerPress = pressed };
+                var data = new PointerEventData { position = p };
                 for (var t = g.transform; t != null; t = t.parent)
                 {
                     var handlers = t.gameObject.components.OfType<MonoBehaviour>().Where(m => m.enabled && (m is IPointerDownHandler || m is EventTrigger)).ToList();
