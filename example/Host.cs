@@ -155,7 +155,6 @@ public static class Host
     }
 
     static string V(Vector3 v) => string.Format(CultureInfo.InvariantCulture, "{0:0},{1:0}", v.x, v.y);
-    static Vector3 Screen3(Vector3 w) => Camera.main.WorldToScreenPoint(w);
     static string Key(Rail r) => r == null ? "-" : $"{r.mceilx},{r.mceilz},{r.rotateAngle}{(r.b_isQuarter ? "Q" : "S")}";
 
     public static string State()

@@ -24,7 +24,6 @@ namespace StandIn
         static List<MonoBehaviour> deferred;
         static HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
         static string pendingScene;
-        public static event Action OnFrameEnd;
         /// <summary>Exceptions thrown by scripts during the frame: logged, as Unity does, and kept.</summary>
         public static readonly List<Exception> Errors = new List<Exception>();
 
@@ -123,7 +122,6 @@ namespace StandIn
             GUI.labels.Clear();
             foreach (var b in behaviours.ToList()) if (b.enabled && b.started && Live(b)) SafeSend(b, "OnGUI");
             EndOfFrame();
-            OnFrameEnd?.Invoke();
         }
 
         /// <summary>Plays the given seconds of unscaled time.</summary>

@@ -155,7 +155,6 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         Color[] pixels;
-        public int applied;
         public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[width * height]; }
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
         /// <summary>Block of w x h colours, row by row from (x, y).</summary>
@@ -164,7 +163,7 @@ namespace UnityEngine
             for (int j = 0; j < h; j++)
                 for (int i = 0; i < w; i++) SetPixel(x + i, y + j, colors[j * w + i]);
         }
-        public void Apply() => applied++;
+        public void Apply() { }
     }
 
     public class Material : Object
@@ -240,8 +239,7 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public string lastTrigger;
-        public readonly List<string> triggers = new List<string>();
-        public void SetTrigger(string name) { lastTrigger = name; triggers.Add(name); }
+        public void SetTrigger(string name) => lastTrigger = name;
     }
 
     public class AudioClip : Object { }

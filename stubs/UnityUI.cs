@@ -111,7 +111,6 @@ namespace UnityEngine.EventSystems
     public static class EventSystem
     {
         static GameObject pressed;
-        public static GameObject lastHit;
 
         /// <summary>The topmost active graphic that takes raycasts at a screen point.</summary>
         public static Graphic RaycastUI(Vector2 p)
@@ -144,7 +143,6 @@ namespace UnityEngine.EventSystems
         {
             var g = RaycastUI(p);
             pressed = g?.gameObject;
-            lastHit = pressed;
             if (g != null)
             {
                 var data = new PointerEventData { position = p };
@@ -165,7 +163,6 @@ namespace UnityEngine.EventSystems
             var cam = Camera.main;
             if (cam != null && Physics.Raycast(cam.ScreenPointToRay(p), out var hit))
             {
-                lastHit = hit.collider.gameObject;
                 foreach (var m in hit.collider.gameObject.components.OfType<MonoBehaviour>().ToList()) Messages.Send(m, "OnMouseDown");
             }
         }

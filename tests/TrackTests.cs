@@ -16,7 +16,6 @@ public class TrackTests : GameTest
     }
 
     static Vector2 ScreenOf(Vector3 world) => UnityEngine.Camera.main.WorldToScreenPoint(world);
-    static Vector2 ScreenOf(Component c) => ScreenOf(c.transform.position);
     static void Tap(Vector2 p) => Host.Tap(p);
 
     [Fact]

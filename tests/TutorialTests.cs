@@ -7,7 +7,6 @@ using Color = LocomotiveScript.ColorOfTrain;
 
 public class TutorialTests : GameTest
 {
-    static Vector2 ScreenOf(Vector3 world) => UnityEngine.Camera.main.WorldToScreenPoint(world);
     static string Step => TextOf("TextTutorial");
     static bool Open => Active("TutorialPanel");
 
