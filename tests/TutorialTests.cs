@@ -63,9 +63,7 @@ public class TutorialTests : GameTest
     [Fact]
     public void Level2BonusAndHangarHints()
     {
-        Host.FreshSave(2);
-        PlayerPrefs.SetInt("TutorialRailDestroyer", 1);
-        Host.Start("scene2");
+        StartLevel(2);
         RunUntil(() => Open, 4);
         Assert.Equal("This button calls an extra train.", Step);
         Host.Tap(new Vector2(960, 540));
@@ -76,9 +74,7 @@ public class TutorialTests : GameTest
         Assert.Equal(1, Time.timeScale);
 
         Reset();
-        Host.FreshSave(6);
-        PlayerPrefs.SetInt("TutorialRailDestroyer", 1);
-        Host.Start("scene2");
+        StartLevel(6);
         RunUntil(() => Open, 4);
         Assert.Equal("The hangar is open now.", Step);
         Host.Tap(new Vector2(960, 540));
