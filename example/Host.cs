@@ -15,16 +15,31 @@ using UnityEngine.UI;
 public static class Host
 {
     static bool started;
-    // Components attached as in the editor: to the named object now and whenever a scene has it.
-    static readonly List<(string name, Type type)> attachments = new List<(string, Type)>();
+    // When the last scene was built: its first frame runs before a command acts.
+    static float builtAt = -1;
+    // Components attached as in the editor: to the named object of the named scene.
+    static readonly List<(string scene, string name, Type type)> attachments = new List<(string, string, Type)>();
 
     static void Attach()
     {
-        foreach (var (name, type) in attachments)
+        foreach (var (scene, name, type) in attachments)
         {
             var go = GameObject.Find(name);
-            if (go != null && go.GetComponent(type) == null) go.AddComponent(type);
+            if (scene == SceneManager.currentScene && go != null && go.GetComponent(type) == null) go.AddComponent(type);
         }
+    }
+
+    static void AfterBuild()
+    {
+        Attach();
+        builtAt = Time.unscaledTime;
+    }
+
+    /// <summary>Starts the game if it has not started, and plays a new scene's first frame.</summary>
+    static void Begin()
+    {
+        Start();
+        if (Time.unscaledTime == builtAt) PlayerLoop.Frame();
     }
     public static TextWriter Out = Console.Out;
 
@@ -43,6 +58,7 @@ public static class Host
     public static void Reset()
     {
         started = false;
+        builtAt = -1;
         attachments.Clear();
     }
 
@@ -52,7 +68,7 @@ public static class Host
         if (started) return;
         started = true;
         Scenes.Register();
-        Scenes.AfterBuild = Attach;
+        Scenes.AfterBuild = AfterBuild;
         SceneManager.Start(scene);
     }
 
@@ -67,25 +83,25 @@ public static class Host
         {
             case "level": FreshSave(int.Parse(a[1])); break;
             case "screen": Screen.width = int.Parse(a[1]); Screen.height = int.Parse(a[2]); break;
-            case "wait": Start(); PlayerLoop.Run(F(a[1])); break;
-            case "click": Start(); Click(a[1]); break;
-            case "drag": Start(); Drag(a[1], int.Parse(a[2]), int.Parse(a[3])); break;
-            case "tap": Start(); Tap(new Vector2(F(a[1]), F(a[2]))); break;
+            case "wait": Begin(); PlayerLoop.Run(F(a[1])); break;
+            case "click": Begin(); Click(a[1]); break;
+            case "drag": Begin(); Drag(a[1], int.Parse(a[2]), int.Parse(a[3])); break;
+            case "tap": Begin(); Tap(new Vector2(F(a[1]), F(a[2]))); break;
             case "key":
-                Start();
+                Begin();
                 var key = Enum.Parse<KeyCode>(a[1]);
                 Input.SetKey(key, true); PlayerLoop.Frame();
                 Input.SetKey(key, false); PlayerLoop.Frame();
                 break;
-            case "pause": Start(); PlayerLoop.SendAll("OnApplicationPause", true); break;
-            case "resume": Start(); PlayerLoop.SendAll("OnApplicationPause", false); break;
+            case "pause": Begin(); PlayerLoop.SendAll("OnApplicationPause", true); break;
+            case "resume": Begin(); PlayerLoop.SendAll("OnApplicationPause", false); break;
             case "add":
-                var type = typeof(startup).Assembly.GetType(a[2]) ?? throw new ArgumentException("no game type " + a[2]);
-                attachments.Add((a[1], type));
+                var type = typeof(startup).Assembly.GetType(a[3]) ?? throw new ArgumentException("no game type " + a[3]);
+                attachments.Add((a[1], a[2], type));
                 if (started) Attach();
                 break;
-            case "quit": Start(); Application.Quit(); PlayerLoop.Frame(); return false;
-            case "state": Start(); Out.Write(State()); break;
+            case "quit": Begin(); Application.Quit(); PlayerLoop.Frame(); return false;
+            case "state": Begin(); Out.Write(State()); break;
             default: throw new ArgumentException("unknown command: " + line);
         }
         return !PlayerLoop.QuitRequested;

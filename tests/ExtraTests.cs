@@ -12,7 +12,7 @@ public class ExtraTests : GameTest
     {
         Host.FreshSave(3);
         PlayerPrefs.SetInt("TutorialRailDestroyer", 1);
-        Do("add Canvas ScreenShot1Level");
+        Do("add scene2 Canvas ScreenShot1Level");
         Host.Start("scene2");
         St.whenNextTrain = float.MaxValue;
         PlayerLoop.Frame();
@@ -28,7 +28,7 @@ public class ExtraTests : GameTest
         Reset();
         Host.FreshSave(3);
         PlayerPrefs.SetInt("TutorialRailDestroyer", 1);
-        Do("add Canvas ScreenShot2Level");
+        Do("add scene2 Canvas ScreenShot2Level");
         Host.Start("scene2");
         PlayerLoop.Frame();
         Assert.Equal(6, ListOfCities.GetInstance().listCities.Count);

@@ -244,5 +244,13 @@ public class LevelTests : GameTest
         Do("quit");
         Assert.True(File.Exists(SaveFile("save_level.dat")));
         Assert.InRange(PlayerPrefs.GetInt("Rate2Time", 0), 7199, 7200);
+
+        // The next start's first frame runs before the click: the title leads to the saved level.
+        Reset(keepSaves: true);
+        Host.Start();
+        Do("click ButtonStart", "wait 3");
+        Assert.Equal("scene2", UnityEngine.SceneManagement.SceneManager.currentScene);
+        Assert.True(St.bHasSave);
+        NoErrors();
     }
 }
