@@ -116,7 +116,7 @@ public static class Host
             .FirstOrDefault(b => b != null && b.enabled);
         if (button == null) { Out.WriteLine("no active button " + name); return; }
         if (!button.interactable) { Out.WriteLine("button " + name + " is not interactable"); return; }
-        button.onClick.Invoke();
+        PlayerLoop.Safe(button.onClick.Invoke);
         PlayerLoop.Frame();
     }
 

@@ -93,8 +93,8 @@ public class ListOfCities
 
     public bool CityIsBisy(LocomotiveScript.ColorOfTrain colorOfCity)
     {
-        // The indexer throws KeyNotFoundException when no city is registered for this colour.
-        var city = listCities[colorOfCity];
+        // A colour with no city yet counts as busy: nothing can be sent from it.
+        if (!listCities.TryGetValue(colorOfCity, out var city)) return true;
         // A city counts as busy while blocked or while any train is still counted in it.
         if (city.blockedCity || city.countTrains > 0) return true;
         return false;

@@ -81,8 +81,9 @@ public class QuestLevel7 : MonoBehaviour, IQuestLevel
 	}
 	public void OnDetailRepair(string szNameInternal)
 	{
-		// Clears the hold on any repair; szNameInternal is not checked.
-		buyDetailButton.SetActive(false);
+		// Clears the hold on any repair; szNameInternal is not checked. The hangar opened from a
+		// level (InitOnButtonAngar) has no buy button.
+		if (buyDetailButton) buyDetailButton.SetActive(false);
 		bBlockDialog = false;
 	}
 	public void OnBuyDetailButton()

@@ -28,7 +28,8 @@ namespace StandIn
         public static readonly List<Exception> Errors = new List<Exception>();
 
         static readonly HashSet<string> logged = new HashSet<string>();
-        static void Safe(Action a)
+        /// <summary>Runs a script's code as Unity does: an exception is logged and play goes on.</summary>
+        public static void Safe(Action a)
         {
             try { a(); }
             catch (Exception e)

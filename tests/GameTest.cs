@@ -24,7 +24,7 @@ public abstract class GameTest
     [ModuleInitializer]
     internal static void SetSaveFolder() => Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", saveDir);
 
-    static void SetStatic(Type t, string field, object value) =>
+    protected static void SetStatic(Type t, string field, object value) =>
         t.GetField(field, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, value);
 
     protected GameTest() => Reset();
@@ -119,8 +119,6 @@ public abstract class GameTest
         return All<LocomotiveScript>().Last();
     }
 
-    /// <summary>No script threw, but for the repair panel's buttons of cities not founded yet
-    /// (ButtonOneCityRepair.Update looks them up every frame; Unity logs it and goes on).</summary>
-    protected static void NoErrors() =>
-        Assert.DoesNotContain(PlayerLoop.Errors, e => !(e is System.Collections.Generic.KeyNotFoundException && e.StackTrace.Contains("ButtonOneCityRepair.Update")));
+    /// <summary>No script threw.</summary>
+    protected static void NoErrors() => Assert.Empty(PlayerLoop.Errors);
 }

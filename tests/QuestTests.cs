@@ -136,4 +136,19 @@ public class QuestTests : GameTest
         Assert.Equal(2, All<DetailScript>().Count(d => d.buyButton.gameObject.activeSelf));
         NoErrors();
     }
+
+    [Fact]
+    public void Level7HangarFromTheLevelRepairsAPart()
+    {
+        StartLevel(7);
+        Money.IncrementMoney(100);
+        SetStatic(typeof(QuestManager), "s_bStartScreeenShown", true);
+        Do("click ButtonAngar", "wait 1.2", "wait 2.5");
+        All<DetailScript>().Single(d => d.trainPart.NameInternal == "RepairBoiler").buyButton.onClick.Invoke();
+        Do("wait 5");
+        Assert.Equal(190, Money.GetMoney());
+        NoErrors();
+        Do("click ButtonStartLevel", "wait 1.2");
+        Assert.True(St.bHasSave);
+    }
 }

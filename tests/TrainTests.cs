@@ -99,6 +99,8 @@ public class RepairTests : GameTest
         int money = Money.GetMoney();
         Do("click ButtonRepair");
         Assert.True(Active("PanelRepair"));
+        // Level 2 has two cities: the buttons of the others are off.
+        Assert.False(GameObject.Find("Button3").GetComponent<UnityEngine.UI.Button>().interactable);
         Do("click Button1");
         Assert.False(Active("PanelRepair"));
         var repair = All<LocomotiveScript>().Single(l => l.m_curColor == Color.repair);
