@@ -150,7 +150,7 @@ public static class Scenes
         cancel.GetComponent<BoxCollider>().size = new Vector3(4, 4, 4);
         Prefab(railProject);
 
-        float[] speeds = { 8, 9, 10, 11, 12 };
+        float[] speeds = { 3.2f, 5, 6, 7, 8 };
         locomotives = new GameObject[5];
         for (int i = 0; i < 5; i++) locomotives[i] = Prefab(Locomotive("prefabLoco" + (i + 1), i, speeds[i]));
         repair = Locomotive("prefabRepair", 50, 10);

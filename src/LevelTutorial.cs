@@ -363,6 +363,8 @@ public class LevelTutorial : LeanLocalizedBehaviour, IRailDragNotification, IAdd
         ButtonRepair.interactable = false;
         GameObject.Find("Canvas").transform.Find("PanelRepair").GetComponent<Image>().raycastTarget = false;
         GameObject.Find("Canvas").transform.Find("PanelRepair/RepairPanelWithCities/Button1").GetComponent<Button>().interactable = false;
+        // Its city script would turn it on again while that city is free.
+        GameObject.Find("Canvas").transform.Find("PanelRepair/RepairPanelWithCities/Button1").GetComponent<ButtonOneCityRepair>().enabled = false;
         Transform go = GameObject.Find("Canvas").transform.Find("PanelRepair/RepairPanelWithCities/Button2");
         go.GetComponent<Button>().onClick.AddListener(ClickNext);
         ClearAll();

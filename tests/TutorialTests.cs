@@ -3,7 +3,6 @@ using StandIn;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Color = LocomotiveScript.ColorOfTrain;
 
 public class TutorialTests : GameTest
 {
@@ -45,12 +44,11 @@ public class TutorialTests : GameTest
         RunUntil(() => Open, 90);
         Assert.Equal("The train has arrived.", Step);
         Host.Tap(new Vector2(960, 540));
-        // With this host's inspector values the trains on the map do not meet by themselves:
-        // a train from the red city meets the new one head on.
-        Assert.True(St.AppendTrain(Color.Red, Color.Yellow, 1));
-        RunUntil(() => Open, 60);
+        RunUntil(() => Open, 90);
         Assert.Equal("Trains crashed: send a repair train.", Step);
         Do("click ButtonRepair");
+        // Only the highlighted button repairs.
+        Assert.False(GameObject.Find("Button1").GetComponent<Button>().interactable);
         Do("click Button2");
         RunUntil(() => Open, 90);
         Assert.Equal("The tutorial is over.", Step);
