@@ -109,7 +109,7 @@ public class CameraRotateController : MonoBehaviour
             RaycastHit CheckTarget;
             if (Physics.Linecast(target.position, transform.position, out CheckTarget))
             {
-                distance -= CheckTarget.distance;
+                distance = CheckTarget.distance;
             }
             Vector3 distanceTargeting = new Vector3(0.0f, 0.0f, -distance);
             Vector3 adjustTargetPosition = lookrotation * distanceTargeting + target.position;
@@ -173,7 +173,7 @@ public class CameraRotateController : MonoBehaviour
                 RaycastHit hit;
                 if (Physics.Linecast(target.position, transform.position, out hit))
                 {
-                    distance -= hit.distance;
+                    distance = hit.distance;
                 }
 
                 Vector3 negDistance = new Vector3(0.0f, 0.0f, -distance);

@@ -119,7 +119,7 @@ public class DetailScript : MonoBehaviour
         // Only rows below the clicked one move. Every row's button is disabled until FinishRepair.
         if (rt.anchoredPosition.y < inPos)
         {
-            EndPosition = new Vector2(5f, EndPosition.y + 105);
+            EndPosition = new Vector2(-5f, EndPosition.y + 105);
             StartPosition = rt.anchoredPosition;
             this.enabled = true;
             startTime = Time.time;

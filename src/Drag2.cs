@@ -201,9 +201,9 @@ public class Drag2 : MonoBehaviour {
         // Clamped just inside the bounds so floor and ceil stay in range.
         dis.x = Mathf.Min(maxX-0.01f, Mathf.Max(minX + 0.01f, dis.x));
         dis.z = Mathf.Min(maxZ-0.01f, Mathf.Max(minZ + 0.01f, dis.z));
-        // Valid cells have x and z of the same parity; on a square where floors differ in parity
-        // the diagonal corners are tested, otherwise the main diagonal ones, and the nearer by
-        // Manhattan distance wins.
+        // Valid cells have x and z of different parity; on a square whose floors share a parity
+        // the anti-diagonal corners are tested, otherwise the main diagonal ones, and the nearer
+        // by Manhattan distance wins.
         if (Mathf.Floor(dis.x) % 2 == Mathf.Floor(dis.z) % 2)
         {
             if ((dis.x - Mathf.Floor(dis.x)) + (Mathf.Ceil(dis.z) - dis.z) <= (Mathf.Ceil(dis.x) - dis.x) + (dis.z - Mathf.Floor(dis.z)))

@@ -266,8 +266,14 @@ public class GameMoney
 
         BinaryFormatter bf = new BinaryFormatter();
 
-        instance = (GameMoney)bf.Deserialize(file);
-        file.Close();
+        try
+        {
+            instance = (GameMoney)bf.Deserialize(file);
+        }
+        finally
+        {
+            file.Close();
+        }
 
         //case for old versions of game without money_in_beg_level variable
         if (instance.money_in_beg_level == 0)

@@ -24,9 +24,8 @@ public class GameMoneyView : LeanLocalizedBehaviour
         if (isMoney)
         {
             CurValue = GameMoney.GetInstance().GetMoney();
-            // Money is shown in thousands; 1234 becomes $1,234,000. With "#,#" a zero shows as
-            // $,000.
-            text.text = "$" + GameMoney.GetInstance().GetMoney().ToString("#,#") + ",000";
+            // Money is shown in thousands; 1234 becomes $1,234,000 and 0 becomes $0,000.
+            text.text = "$" + GameMoney.GetInstance().GetMoney().ToString("#,0") + ",000";
         }
         else
         {
@@ -43,14 +42,14 @@ public class GameMoneyView : LeanLocalizedBehaviour
             if (CurValue < GameMoney.GetInstance().GetMoney())
             {
                 CurValue++;
-                text.text = "$" + CurValue.ToString("#,#") + ",000";
+                text.text = "$" + CurValue.ToString("#,0") + ",000";
             }
             else if (CurValue > GameMoney.GetInstance().GetMoney())
             {
                 CurValue--;
-                text.text = "$" + CurValue.ToString("#,#") + ",000";
+                text.text = "$" + CurValue.ToString("#,0") + ",000";
             }
-            else text.text = "$" + CurValue.ToString("#,#") + ",000";
+            else text.text = "$" + CurValue.ToString("#,0") + ",000";
         }
         else
         {

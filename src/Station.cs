@@ -22,7 +22,7 @@ public class Station : MonoBehaviour {
 
     public void SetRotation() {
         // station's tube rotate
-        objectBisy.transform.Rotate(0, -transform.rotation.y, 0);
+        objectBisy.transform.Rotate(0, -transform.eulerAngles.y, 0);
         Vector3 tmp = transform.position;
         // Moves the busy marker and fine text aside for stations near the field edges so they stay
         // visible.

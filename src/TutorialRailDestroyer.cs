@@ -66,6 +66,7 @@ public class TutorialRailDestroyer : MonoBehaviour
                 texture.SetPixel(i, j, colors[0]);
             }
         }
+        texture.Apply();
 
         mainCamera = GameObject.Find("Main Camera").GetComponent<MainCameraScript>();
 
@@ -221,6 +222,7 @@ public class TutorialRailDestroyer : MonoBehaviour
                 tutorialPanel.SetActive(false);
 
                 Destroy(imgHenry);
+                Destroy(texture);
                 // Removes the component so no later tap can reach ClickNext.
                 Destroy(this);
 

@@ -128,6 +128,17 @@ public class QuestTests : GameTest
         Input.SetAxis("Mouse X", 0);
         Input.SetAxis("Mouse ScrollWheel", 0);
         Assert.NotEqual(before.y, cam.rotation.eulerAngles.y, 1);
+        // Something between the hangar and the camera brings the camera in front of it, and it
+        // stays there.
+        var target = GameObject.Find("Angar").transform.position;
+        var wall = new GameObject("Wall", typeof(SphereCollider));
+        wall.transform.position = cam.position;
+        wall.GetComponent<SphereCollider>().radius = Vector3.Distance(target, cam.position) - 4;
+        Input.SetMouseButton(0, true);
+        Do("wait 0.3");
+        Input.SetMouseButton(0, false);
+        Assert.InRange(Vector3.Distance(target, cam.position), 3.9f, 4.1f);
+        Object.Destroy(wall);
 
         // Back in the hangar the repaired part shows repaired.
         SceneManager.LoadScene("SceneQuest");
