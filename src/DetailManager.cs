@@ -43,7 +43,7 @@ public class DetailManager : LeanLocalizedBehaviour
             // counter rather than the list count.
             if (trainPart.MinLevel > GameMoney.GetInstance().level)
                 continue;
-            DetailScript detailView = (Instantiate(prefabDetailView) as GameObject).GetComponent<DetailScript>();
+            DetailScript detailView = Instantiate(prefabDetailView).GetComponent<DetailScript>();
             detailView.transform.SetParent(contentPlaceUnrepaired.transform, false);
 
 
@@ -59,7 +59,7 @@ public class DetailManager : LeanLocalizedBehaviour
         counter = 0;
         foreach (QuestTrainInfo.TrainPart trainPart in m_train.parts_repaired)
         {
-            DetailScript detailView = (Instantiate(prefabDetailView) as GameObject).GetComponent<DetailScript>();
+            DetailScript detailView = Instantiate(prefabDetailView).GetComponent<DetailScript>();
             detailView.transform.SetParent(contentPlaceRepaired.transform, false);
             detailView.InitEverything(this, -105 * counter - 5, trainPart, true);
             listDetailsRepaired.Add(detailView);

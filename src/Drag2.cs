@@ -36,11 +36,11 @@ public class Drag2 : MonoBehaviour {
     public static float GetZFromCeilNum(int inCeilz)
     {
         // Cells are 14.14 units apart; cell 0 sits at z -6.56, cell 2 at 21.72.
-        return ((float)inCeilz * 14.14f - 6.56f);
+        return inCeilz * 14.14f - 6.56f;
     }
     public static float GetXFromCeilNum(int inCeilx)
     {
-        return ((float)inCeilx * 14.14f - 1.91f);
+        return inCeilx * 14.14f - 1.91f;
     }
 
     // Use this for initialization

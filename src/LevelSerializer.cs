@@ -242,7 +242,7 @@ public class LevelSerializer
 		// At least half a second, so that an overdue train does not spawn on the same frame as the
 		// load.
 		if (serial.whenNextTrain < 0.5f) serial.whenNextTrain = 0.5f;
-		st.whenNextTrain = Time.time + serial.whenNextTrain;;
+		st.whenNextTrain = Time.time + serial.whenNextTrain;
 
         return true;
     }

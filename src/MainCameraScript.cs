@@ -42,7 +42,7 @@ public class MainCameraScript : MonoBehaviour, IScreenFaderCallback {
 
 		// Picks a camera preset by width/height ratio bands; e.g. 1920x1080 gives 1.777, which
 		// falls in the crossP2..crossP3 band and uses index 4.
-		float aspect = (float)Screen.width / (float)Screen.height;
+		float aspect = (float)Screen.width / Screen.height;
 		const float crossP1 = 1.46699f, crossP2 = 1.6888889f, crossP3 = 1.8888888f, crossP4 = 2.08f;
 		int cameraIndex;
 		if (aspect < crossP1) {

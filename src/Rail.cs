@@ -205,14 +205,14 @@ public class Rail : MonoBehaviour, IRailForMovement, IRailForBuild
             LockBeg();
             blocked_rails_beg.Add(this);
 
-            if ((((Rail)beg).beg) == this)
+            if (((Rail)beg).beg == this)
             {
                 ((Rail)beg).LockBeg();
-                blocked_rails_beg.Add(((Rail)beg));
+                blocked_rails_beg.Add((Rail)beg);
 
                 // HashSet.Add returns false for a duplicate, so one train raises a neighbour's
                 // counter at most once.
-                if (blocked_rails_remove.Add(((Rail)beg)))
+                if (blocked_rails_remove.Add((Rail)beg))
                 {
                     ((Rail)beg).BlockRailRemove();
                 }
@@ -220,9 +220,9 @@ public class Rail : MonoBehaviour, IRailForMovement, IRailForBuild
             else
             {
                 ((Rail)beg).LockEnd();
-                blocked_rails_end.Add(((Rail)beg));
+                blocked_rails_end.Add((Rail)beg);
 
-                if (blocked_rails_remove.Add(((Rail)beg)))
+                if (blocked_rails_remove.Add((Rail)beg))
                 {
                     ((Rail)beg).BlockRailRemove();
                 }
@@ -275,7 +275,7 @@ public class Rail : MonoBehaviour, IRailForMovement, IRailForBuild
                 ((Rail)beg).UnlockBeg();
                 blocked_rails_beg.Remove((Rail)beg);
 
-                if (blocked_rails_remove.Remove(((Rail)beg)))
+                if (blocked_rails_remove.Remove((Rail)beg))
                 {
                     ((Rail)beg).UnlockRailRemove();
                 }
@@ -285,7 +285,7 @@ public class Rail : MonoBehaviour, IRailForMovement, IRailForBuild
                 ((Rail)beg).UnlockEnd();
                 blocked_rails_end.Remove((Rail)beg);
 
-                if (blocked_rails_remove.Remove(((Rail)beg)))
+                if (blocked_rails_remove.Remove((Rail)beg))
                 {
                     ((Rail)beg).UnlockRailRemove();
                 }
@@ -809,27 +809,27 @@ public class Rail : MonoBehaviour, IRailForMovement, IRailForBuild
           r.end == end1 ||
           r.end == end2)) ||
           (
-            (Rail)r.beg == this &&
-            (Rail)((Rail)r.beg).beg != r &&
-            (Rail)((Rail)r.beg).end != r
+            r.beg == this &&
+            ((Rail)r.beg).beg != r &&
+            ((Rail)r.beg).end != r
           ) ||
           (
-            (Rail)r.end == this &&
-            (Rail)((Rail)r.end).beg != r &&
-            (Rail)((Rail)r.end).end != r
+            r.end == this &&
+            ((Rail)r.end).beg != r &&
+            ((Rail)r.end).end != r
           ) ||
           (
-            (Rail)r.beg != this &&
+            r.beg != this &&
             (
-              (Rail)r.beg1 == this ||
-              (Rail)r.beg2 == this
+              r.beg1 == this ||
+              r.beg2 == this
             )
           ) ||
           (
-            (Rail)r.end != this &&
+            r.end != this &&
             (
-              (Rail)r.end1 == this ||
-              (Rail)r.end2 == this
+              r.end1 == this ||
+              r.end2 == this
             )
           )
         );
