@@ -82,18 +82,18 @@ public class startup : MonoBehaviour {
         // The rail-destroyer hint runs until its PlayerPrefs flag is set; level 2 passes 10, later
         // levels pass 5.
         if (GameMoney.GetInstance().level > 1 && PlayerPrefs.GetInt("TutorialRailDestroyer", 0) == 0) {
-            TutorialRailDestroyer trd = gameObject.AddComponent<TutorialRailDestroyer>();
-            trd.Init(GameMoney.GetInstance().level == 2 ? 10 : 5);
+            TutorialRailDestroyer tutorialRailDestroyer = gameObject.AddComponent<TutorialRailDestroyer>();
+            tutorialRailDestroyer.Init(GameMoney.GetInstance().level == 2 ? 10 : 5);
         }
     }
 
     public void UpdateGoalAndYearView() {
-        GameObject td = GameObject.Find("TextGoal");
-        if (td != null)
-            td.GetComponent<GameGoalView>().UpdateGoalText();
-        GameObject ty = GameObject.Find("TextYear");
-        if (ty != null)
-            ty.GetComponent<GameTimeView>().SetActualYearView();
+        GameObject textGoal = GameObject.Find("TextGoal");
+        if (textGoal != null)
+            textGoal.GetComponent<GameGoalView>().UpdateGoalText();
+        GameObject textYear = GameObject.Find("TextYear");
+        if (textYear != null)
+            textYear.GetComponent<GameTimeView>().SetActualYearView();
     }
 
     void OnApplicationQuit() {
@@ -152,8 +152,8 @@ public class startup : MonoBehaviour {
             
         // Spawns off-field at x = -100 * city so each city's hidden rail has its own spot.
         pos.Set(-100 * (int)colorOfCity, 0, 100);
-        GameObject go = (GameObject)Instantiate(colorOfTrain == LocomotiveScript.ColorOfTrain.repair ? prefabRepair : prefabLocomotives[LocomotiveType], pos, Quaternion.identity);
-        LocomotiveScript locomotiveScript = go.gameObject.GetComponent<LocomotiveScript>();
+        GameObject go = Instantiate(colorOfTrain == LocomotiveScript.ColorOfTrain.repair ? prefabRepair : prefabLocomotives[LocomotiveType], pos, Quaternion.identity);
+        LocomotiveScript locomotiveScript = go.GetComponent<LocomotiveScript>();
         locomotiveScript.st = this;
         locomotiveScript.cur_rail = ci.cityRail;
         
@@ -172,8 +172,8 @@ public class startup : MonoBehaviour {
             // Carriages sit 7.95 units apart along the rail, counted back from the locomotive in
             // its travel direction.
             pos.Set(-100 * (int)colorOfCity, 0, 100 + 7.95f * i);
-            go = (GameObject)Instantiate(prefabCarriage[carriagegetter == null ? Random.Range(0, 14) : carriagegetter.getNumCarriage()], pos, Quaternion.identity);
-            CarriageScript carriageScript = go.gameObject.GetComponent<CarriageScript>();
+            go = Instantiate(prefabCarriage[carriagegetter == null ? Random.Range(0, 14) : carriagegetter.getNumCarriage()], pos, Quaternion.identity);
+            CarriageScript carriageScript = go.GetComponent<CarriageScript>();
             carriageScript.enabled = false; // ne dvigat' poka
             carriageScript.st = this;
             carriageScript.locomotive = locomotiveScript;
@@ -217,7 +217,7 @@ public class startup : MonoBehaviour {
     public bool UnserializeCrash(LevelSerializer.CrashInfo crashInfo) {
         pos.Set(crashInfo.x, crashInfo.y, crashInfo.z);
         
-        GameObject go = (GameObject)Instantiate(crashPrefab, pos, Quaternion.Euler(-90, 0, 0));
+        GameObject go = Instantiate(crashPrefab, pos, Quaternion.Euler(-90, 0, 0));
         CrashInfo ci = go.GetComponent<CrashInfo>();
         ci.UnSerialize(crashInfo);
         return true;
@@ -226,16 +226,16 @@ public class startup : MonoBehaviour {
     public bool UnserializeTrain(LevelSerializer.LocomotiveInfo locoInfo) {
         pos.Set(locoInfo.x, locoInfo.y, locoInfo.z);
         // Prefab index 50 marks a repair train in saved data.
-        GameObject go = (GameObject)Instantiate(locoInfo.iPrefabNum == 50 ? prefabRepair : prefabLocomotives[locoInfo.iPrefabNum], pos, Quaternion.Euler(locoInfo.rx, locoInfo.ry, locoInfo.rz));
-        LocomotiveScript locomotiveScript = go.gameObject.GetComponent<LocomotiveScript>();
+        GameObject go = Instantiate(locoInfo.iPrefabNum == 50 ? prefabRepair : prefabLocomotives[locoInfo.iPrefabNum], pos, Quaternion.Euler(locoInfo.rx, locoInfo.ry, locoInfo.rz));
+        LocomotiveScript locomotiveScript = go.GetComponent<LocomotiveScript>();
         locomotiveScript.st = this;
 
         CarriageScript lastCarriageScript = null;
         // Append coachs
         for (int i = 0; i < locoInfo.listCarriages.Length; i++) {
             pos.Set(locoInfo.listCarriages[i].x, locoInfo.listCarriages[i].y, locoInfo.listCarriages[i].z);
-            go = (GameObject)Instantiate(prefabCarriage[locoInfo.listCarriages[i].iPrefabNum], pos, Quaternion.Euler(locoInfo.listCarriages[i].rx, locoInfo.listCarriages[i].ry, locoInfo.listCarriages[i].rz));
-            CarriageScript carriageScript = go.gameObject.GetComponent<CarriageScript>();
+            go = Instantiate(prefabCarriage[locoInfo.listCarriages[i].iPrefabNum], pos, Quaternion.Euler(locoInfo.listCarriages[i].rx, locoInfo.listCarriages[i].ry, locoInfo.listCarriages[i].rz));
+            CarriageScript carriageScript = go.GetComponent<CarriageScript>();
             carriageScript.enabled = false; // ne dvigat' poka
             carriageScript.st = this;
             carriageScript.locomotive = locomotiveScript;
@@ -269,8 +269,8 @@ public class startup : MonoBehaviour {
         // Rails are placed on the field grid at a fixed height; neighbours are found before the
         // new rail exists so it can be joined to them.
         pos.Set(Drag2.GetXFromCeilNum(ceilx), 0.08890057f, Drag2.GetZFromCeilNum(ceilz));
-        GameObject go = (GameObject)Instantiate(isQuarter ? prefabRailQuarter : prefabRailStraight, pos, Quaternion.Euler(0, rotation, 0), RailsContainer);
-        IRailForBuild newRail = go.gameObject.GetComponent<Rail>();
+        GameObject go = Instantiate(isQuarter ? prefabRailQuarter : prefabRailStraight, pos, Quaternion.Euler(0, rotation, 0), RailsContainer);
+        IRailForBuild newRail = go.GetComponent<Rail>();
         newRail.SetPosition(ceilx, ceilz, rotation);
 
         ListOfRails.GetInstance().AppendRail(newRail, ceilx, ceilz, rotation, isQuarter, ref prevRail1, ref iOurSwitch1, ref prevRail2, ref iOurSwitch2);
@@ -285,7 +285,7 @@ public class startup : MonoBehaviour {
     /// The crash blocks both rails involved and is reported to the train list.
     /// </summary>
     public void AppendCrash(Vector3 pos, bool bNeedExplosion, Rail rail1, Rail rail2) {
-        GameObject go = (GameObject)Instantiate(crashPrefab, pos, Quaternion.Euler(-90, 0, 0));
+        GameObject go = Instantiate(crashPrefab, pos, Quaternion.Euler(-90, 0, 0));
         CrashInfo ci = go.GetComponent<CrashInfo>();
         ci.AddBlockedRail(rail1);
         ci.AddBlockedRail(rail2);
@@ -297,7 +297,7 @@ public class startup : MonoBehaviour {
     }
 
     public void AppendOnlyExplosion(Vector3 pos) {
-        GameObject go = (GameObject)Instantiate(crashExplosion, pos, Quaternion.Euler(-90, 0, 0));
+        GameObject go = Instantiate(crashExplosion, pos, Quaternion.Euler(-90, 0, 0));
         SoundManager.PlayGameCrash();
     }
 
@@ -320,14 +320,14 @@ public class startup : MonoBehaviour {
         else {
             // House offset depends on side, piece type and rotation so the building stands beside
             // its output rail.
-            pos.z += ci.bLeft ? ci.rotation == 315 ? -5 : -14 : (float)0;
+            pos.z += ci.bLeft ? ci.rotation == 315 ? -5 : -14 : 0;
             pos.x += ci.rotation == 315
                 ? ci.bLeft ? 15 : 11
                 : ci.bLeft ? -1 : -16;
         }
 
-        GameObject go = (GameObject)Instantiate(prefabHouse[Random.Range(0,3)], pos, Quaternion.Euler(0, 0, 0));
-        ci.station = go.gameObject.GetComponent<Station>();
+        GameObject go = Instantiate(prefabHouse[Random.Range(0,3)], pos, Quaternion.identity);
+        ci.station = go.GetComponent<Station>();
 
         // Only renderers named Col1 under children named Station take the city color.
         foreach (Transform child in ci.station.transform)
