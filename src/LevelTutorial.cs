@@ -125,7 +125,7 @@ public class LevelTutorial : LeanLocalizedBehaviour, IRailDragNotification, IAdd
         st.AppendRail(5, 6, 315, false);
         st.AppendRail(8, 5, 225, true);
         st.AppendRail(8, 5, 315, true);
-        st.AppendTrain((LocomotiveScript.ColorOfTrain)2, (LocomotiveScript.ColorOfTrain)1, 2, 2);
+        st.AppendTrain(LocomotiveScript.ColorOfTrain.Yellow, LocomotiveScript.ColorOfTrain.Red, 2, 2);
         SoundManager.PlayGameStartTrain();
         GameMoney.GetInstance().SetInitMoney(100);
         GameMoney.GetInstance().SetInitYear(1800);
@@ -249,7 +249,7 @@ public class LevelTutorial : LeanLocalizedBehaviour, IRailDragNotification, IAdd
                 seq.Kill();
                 fingerImage.gameObject.SetActive(false);
                 tutorialMask.raycastTarget = true;
-                st.AppendTrain((LocomotiveScript.ColorOfTrain)1, (LocomotiveScript.ColorOfTrain)2, 2);
+                st.AppendTrain(LocomotiveScript.ColorOfTrain.Red, LocomotiveScript.ColorOfTrain.Yellow, 2);
                 SoundManager.PlayGameStartTrain();
                 break;
             case StepsOfTutorial.Step4BuildAlternative:
@@ -330,7 +330,7 @@ public class LevelTutorial : LeanLocalizedBehaviour, IRailDragNotification, IAdd
                 DrawCircle(mainCamera.GetComponent<Camera>().WorldToScreenPoint(GameObject.FindGameObjectWithTag("StationBuild").transform.position));
                 texture.Apply();
                 timeToNextStep = 0;
-                st.AppendTrain((LocomotiveScript.ColorOfTrain)2, (LocomotiveScript.ColorOfTrain)1, 2);
+                st.AppendTrain(LocomotiveScript.ColorOfTrain.Yellow, LocomotiveScript.ColorOfTrain.Red, 2);
                 SoundManager.PlayGameStartTrain();
                 tutorialMask.raycastTarget = true;
                 break;

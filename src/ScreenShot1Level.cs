@@ -33,7 +33,7 @@ public class ScreenShot1Level : MonoBehaviour
 
 
 
-    //check if cell at cs,rs on station or river
+    //check if cell at iCeilx,iCeilz on station or river
     //iType can be 0 - station, 1 - river, 2 - st or r
     public static bool IsOnstation(int iCeilx, int iCeilz, int iType)
     {
