@@ -53,7 +53,7 @@ public class CameraRotateController : MonoBehaviour
         // becomes 5. A negative yaw stays negative: -370 becomes -10.
         x = x % 360f;
 
-        StartPos.Set(x, y, distance); ; //시작위치 백업
+        StartPos.Set(x, y, distance); //시작위치 백업
     }
     public void UnlockMoveToDefaultPos()
     {
