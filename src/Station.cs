@@ -23,24 +23,24 @@ public class Station : MonoBehaviour {
     public void SetRotation() {
         // station's tube rotate
         objectBisy.transform.Rotate(0, -transform.eulerAngles.y, 0);
-        Vector3 tmp = transform.position;
+        Vector3 position = transform.position;
         // Moves the busy marker and fine text aside for stations near the field edges so they stay
         // visible.
-        if (tmp.z >= 101) {
-            foreach (Transform child2 in objectBisy.GetComponentInChildren<Transform>())
-                child2.Translate(4, 0, 0);
+        if (position.z >= 101) {
+            foreach (Transform child in objectBisy.GetComponentInChildren<Transform>())
+                child.Translate(4, 0, 0);
             textMinusMoney.transform.Translate(4, 0, 0);
         }
 
-        posTextMinusTo = tmp.z > 50 ? -10 : 10;
+        posTextMinusTo = position.z > 50 ? -10 : 10;
         
-        if (tmp.x >= 168) {
-            foreach (Transform child2 in objectBisy.GetComponentInChildren<Transform>())
-                child2.Translate(0, 0, -22);
+        if (position.x >= 168) {
+            foreach (Transform child in objectBisy.GetComponentInChildren<Transform>())
+                child.Translate(0, 0, -22);
             textMinusMoney.transform.Translate(0, 0, -22);
         }
 
-        if (tmp.x >= 150) {
+        if (position.x >= 150) {
             posTextMinusToY = -5;
             textMinusMoney.transform.Translate(0, -3, 0);            
         }
