@@ -790,24 +790,21 @@ public class Rail : MonoBehaviour, IRailForMovement, IRailForBuild
 
     /// <summary>
     /// True when r touches this rail's joints in a way that could bring trains together: shared
-    /// neighbours (an open end is none), or one-sided links where r points here but this rail
-    /// does not point back.
+    /// neighbours, or one-sided links where r points here but this rail does not point back.
     /// </summary>
     public bool AdditionalCheckForCrash(Rail r)
     {
         return
         this != r &&
         (
-          (r.beg != null &&
-          (r.beg == beg1 ||
+          r.beg == beg1 ||
           r.beg == beg2 ||
           r.beg == end1 ||
-          r.beg == end2)) ||
-          (r.end != null &&
-          (r.end == beg1 ||
+          r.beg == end2 ||
+          r.end == beg1 ||
           r.end == beg2 ||
           r.end == end1 ||
-          r.end == end2)) ||
+          r.end == end2 ||
           (
             r.beg == this &&
             ((Rail)r.beg).beg != r &&

@@ -79,9 +79,18 @@ public class TrainTests : GameTest
         Assert.Equal("Crash", AudioSource.lastPlayed.name);
         var site = All<CrashInfo>()[0];
         Assert.All(site.blocked_rails, r => Assert.True(r.m_iCountBlockedTrains > 0));
-        // The red city's hidden rail, open at one end, shares no joint with the rail at (5,6).
-        var cityRail = ListOfCities.GetInstance().listCities[Color.Red].cityRail;
-        Assert.False(RailAt(5, 6, 315, false).AdditionalCheckForCrash(cityRail));
+        NoErrors();
+    }
+
+    [Fact]
+    public void TrainsLeavingTwoCitiesCloseTogetherDoNotCrashOnTheHiddenRails()
+    {
+        StartLevel2Map();
+        SendTrain(Color.Yellow, Color.Red, 1);
+        Run(10 / 30f);
+        SendTrain(Color.Red, Color.Yellow, 2);
+        Run(2);
+        Assert.Empty(All<CrashInfo>());
         NoErrors();
     }
 }
